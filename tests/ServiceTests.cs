@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace PolarisRepService.Tests
+{
+	public class ServiceTests
+	{
+		private static readonly string _Bin = AppDomain.CurrentDomain.BaseDirectory;
+
+		// Lance un programme construit sous mono, comme un utilisateur, et rend sa sortie
+		private static string Run(string sDirectory, string sProgram, params string[] aArgs)
+		{
+			ProcessStartInfo oStartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(_Bin, sProgram) + "\" \"" + string.Join("\" \"", aArgs) + "\"");
+			oStartInfo.WorkingDirectory = sDirectory;
+			oStartInfo.UseShellExecute = false;
+			oStartInfo.RedirectStandardInput = true;
+			oStartInfo.RedirectStandardOutput = true;
+			using (Process oProcess = Process.Start(oStartInfo))
+			{
+				Task<string> oRead = Task.Run(() =>
+				{
+					string sLine, sOutput = "";
+					while ((sLine = oProcess.StandardOutput.ReadLine()) != null)
+					{
+						sOutput += sLine + "\n";
+					}
+					return sOutput;
+				});
+				bool bEnded = oRead.Wait(60 * 1000);
+				if (!bEnded)
+				{
+					oProcess.Kill();
+				}
+				Assert.True(bEnded);
+				oProcess.WaitForExit();
+				Assert.Equal(0, oProcess.ExitCode);
+				return oRead.Result;
+			}
+		}
+
+		[Fact]
+		public void InstallRegistersTheServiceAndItsEventLog()
+		{
+			string sOutput = Run(_Bin, "installutil.exe", "/i", "PolarisRepService.exe");
+			Assert.Contains("Service : " + new MyService().ServiceName + "\n", sOutput);
+			Assert.Contains("Nom affiché : Service de réplication Polaris\n", sOutput);
+			Assert.Contains("Description : Ce service assure la transmission des données de l'application Polaris à travers", sOutput);
+			Assert.Contains("Compte : LocalSystem\n", sOutput);
+			Assert.Contains("Démarrage : Automatic\n", sOutput);
+			Assert.Contains("Journal : Polaris (Réplication), source : Service\n", sOutput);
+		}
+
+		[Fact]
+		public void UninstallRemovesTheServiceAndItsEventSource()
+		{
+			string sOutput = Run(_Bin, "installutil.exe", "/u", "PolarisRepService.exe");
+			Assert.Contains("Service supprimé : " + new MyService().ServiceName + "\n", sOutput);
+			Assert.Contains("Source supprimée : Service (journal Polaris (Réplication))\n", sOutput);
+			Assert.DoesNotContain("Compte", sOutput);
+		}
+	}
+}
