@@ -26,6 +26,10 @@ namespace PolarisRepService.Tests
 					while ((sLine = oProcess.StandardOutput.ReadLine()) != null)
 					{
 						sOutput += sLine + "\n";
+						if (sLine.StartsWith("RepDaemon : démarré"))
+						{
+							oProcess.StandardInput.WriteLine();
+						}
 					}
 					return sOutput;
 				});
@@ -39,6 +43,49 @@ namespace PolarisRepService.Tests
 				Assert.Equal(0, oProcess.ExitCode);
 				return oRead.Result;
 			}
+		}
+
+		private static string Configuration(string sDirectory, string sName)
+		{
+			Directory.CreateDirectory(sDirectory);
+			File.WriteAllText(Path.Combine(sDirectory, sName), "<repd />");
+			return Path.Combine(sDirectory, sName);
+		}
+
+		private static readonly string _Temp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+		[Fact]
+		public void StartRunsTheDaemonWithItsConfigurationUntilALineStopsIt()
+		{
+			string sConfigurationFile = Configuration(_Temp, "repd.xml");
+			string sOutput = Run(_Bin, "PolarisRepService.exe", "conf=" + sConfigurationFile);
+			Assert.Contains("RepDaemon : démarré avec " + sConfigurationFile + "\n", sOutput);
+			Assert.Contains("RequestAdditionalTime 60000 ms\nRepDaemon : arrêt planifié dans 1 s\n", sOutput);
+			Assert.EndsWith("arrêté\n", sOutput);
+		}
+
+		[Fact]
+		public void ARefusedConfigurationStopsTheServiceByItself()
+		{
+			string sOutput = Run(_Bin, "PolarisRepService.exe", "conf=" + Path.Combine(_Temp, "missing.xml"));
+			Assert.Contains("missing.xml\" refusée", sOutput);
+			Assert.EndsWith("arrêté\n", sOutput);
+		}
+
+		[Fact]
+		public void TheConfigurationIsTheSingleFolderMatchUnlessConfIsGiven()
+		{
+			string sDirectory = Path.Combine(_Temp, "folder");
+			string sFolder = @"c:\etc\Polaris\";
+			Configuration(Path.Combine(sDirectory, sFolder), "repdconf1.xml");
+			Assert.Contains("démarré avec " + Path.Combine(sFolder, "repdconf1.xml") + "\n", Run(sDirectory, "PolarisRepService.exe"));
+
+			// conf= l'emporte, quelle que soit la casse du préfixe ; le dernier gagne et garde sa casse
+			string sConfigurationFile = Configuration(sDirectory, "Repd.XML");
+			Assert.Contains("démarré avec " + sConfigurationFile + "\n", Run(sDirectory, "PolarisRepService.exe", "conf=" + Path.Combine(_Temp, "missing.xml"), "CONF=" + sConfigurationFile));
+
+			Configuration(Path.Combine(sDirectory, sFolder), "repdconf2.xml");
+			Assert.Contains("configuration \"\" refusée", Run(sDirectory, "PolarisRepService.exe"));
 		}
 
 		[Fact]
