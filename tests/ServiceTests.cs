@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -9,6 +10,7 @@ namespace PolarisRepService.Tests
 	public class ServiceTests
 	{
 		private static readonly string _Bin = AppDomain.CurrentDomain.BaseDirectory;
+		private static readonly string _Temp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
 		// Lance un programme construit sous mono, comme un utilisateur, et rend sa sortie
 		private static string Run(string sDirectory, string sProgram, params string[] aArgs)
@@ -18,6 +20,8 @@ namespace PolarisRepService.Tests
 			oStartInfo.UseShellExecute = false;
 			oStartInfo.RedirectStandardInput = true;
 			oStartInfo.RedirectStandardOutput = true;
+			oStartInfo.StandardOutputEncoding = Encoding.UTF8;
+			oStartInfo.EnvironmentVariables["LANG"] = "C.UTF-8";
 			using (Process oProcess = Process.Start(oStartInfo))
 			{
 				Task<string> oRead = Task.Run(() =>
@@ -47,12 +51,10 @@ namespace PolarisRepService.Tests
 
 		private static string Configuration(string sDirectory, string sName)
 		{
-			Directory.CreateDirectory(sDirectory);
-			File.WriteAllText(Path.Combine(sDirectory, sName), "<repd />");
-			return Path.Combine(sDirectory, sName);
+			string sFile = Path.Combine(Directory.CreateDirectory(sDirectory).FullName, sName);
+			File.WriteAllText(sFile, "<repd />");
+			return sFile;
 		}
-
-		private static readonly string _Temp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
 		[Fact]
 		public void StartRunsTheDaemonWithItsConfigurationUntilALineStopsIt()
