@@ -18,7 +18,7 @@ namespace RepDaemon
 	public class ServiceDaemon : IDaemon.IServiceDaemon
 	{
 		private string _ConfigurationFile;
-		private ManualResetEvent _Stopped = new ManualResetEvent(true);
+		private ManualResetEvent _Stopped = new ManualResetEvent(false);
 		private Timer _Close = null;
 
 		public ServiceDaemon(string configFileName)
@@ -35,9 +35,9 @@ namespace RepDaemon
 			catch (Exception e)
 			{
 				Console.WriteLine("RepDaemon : configuration \"{0}\" refusée : {1}", _ConfigurationFile, e.Message);
+				_Stopped.Set();
 				return false;
 			}
-			_Stopped.Reset();
 			Console.WriteLine("RepDaemon : démarré avec {0}", _ConfigurationFile);
 			return true;
 		}
