@@ -22,6 +22,7 @@ namespace PolarisRepService
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 		private IDaemon.IServiceDaemon _Service = null;
+		private bool _Stopped = false;
 
 		#region Component Designer generated code
 
@@ -115,8 +116,15 @@ namespace PolarisRepService
                     // caught below.
                     IDaemon.IServiceCreateRepDaemon oCreateDaemon = System.Activator.CreateInstance(Type.GetType("RepDaemon.ServiceCreateRepDaemon, RepDaemon")) as IDaemon.IServiceCreateRepDaemon;
                     // _Service is set before Start, so OnStop can close a daemon that is still
-                    // starting.
-                    this._Service = oCreateDaemon.CreateServiceDaemon(configFileName);
+                    // starting. After a stop the daemon isn't started.
+                    lock (this)
+                    {
+                        if (this._Stopped)
+                        {
+                            return;
+                        }
+                        this._Service = oCreateDaemon.CreateServiceDaemon(configFileName);
+                    }
                     if (_Service.Start() == false)
                     {
                         // K.O
@@ -135,6 +143,10 @@ namespace PolarisRepService
 
         protected override void OnStop()
         {
+            lock (this)
+            {
+                this._Stopped = true;
+            }
             if (this._Service != null)
             {
                 int nTimeOut = 60 * 1000;
