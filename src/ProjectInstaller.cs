@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 
 namespace PolarisRepService
 {
@@ -17,8 +16,6 @@ namespace PolarisRepService
 		/// Event log that the installer registers for the source "Service".
 		/// </summary>
 		public static string LogName = "Polaris (Réplication)";
-
-		#region Component Designer generated code
 
 		public ProjectInstaller()
 		{
@@ -91,8 +88,6 @@ namespace PolarisRepService
 
 		}
 		
-		#endregion
-
 		#endregion
 	}
 }
