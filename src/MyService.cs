@@ -18,7 +18,7 @@ namespace PolarisRepService
 	public class MyService:System.ServiceProcess.ServiceBase
 	{
 		/// <summary>
-		/// Nécessaire pour le controle Contrôle du Concepteur de composants.
+		/// Nécessaire pour le Concepteur de composants.
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 		private IDaemon.IServiceDaemon _Service = null;
