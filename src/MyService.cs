@@ -105,7 +105,6 @@ namespace PolarisRepService
 		{
 			RequestAdditionalTime(10 * 60 * 1000);
 
-            string configFileName = _ConfigurationFile;
             // The engine loads on its own thread so OnStart returns at once. Any failure stops the
             // service instead of failing the start.
             System.Threading.Thread oThreadStart = new System.Threading.Thread(() =>
@@ -123,7 +122,7 @@ namespace PolarisRepService
                         {
                             return;
                         }
-                        this._Service = oCreateDaemon.CreateServiceDaemon(configFileName);
+                        this._Service = oCreateDaemon.CreateServiceDaemon(_ConfigurationFile);
                     }
                     if (_Service.Start() == false)
                     {
